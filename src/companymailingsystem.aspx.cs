@@ -319,8 +319,12 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
                 }
             }
             lblBcc.Text = email0;
-            System.Net.Mail.MailAddress bcc = new System.Net.Mail.MailAddress(email0);
-            mail.Bcc.Add(bcc);
+            if (email0 != "")
+            {
+                mail.Bcc.Add(email0);
+            }
+            client = new System.Net.Mail.SmtpClient();
+            client.Send(mail);
             // Clears the form, including the sender label, which Page_Load fills again on the next
             // request.
             Refresh();
