@@ -21,8 +21,11 @@ public class Browser
         var form = new Dictionary<string, string>();
         foreach (Match m in Regex.Matches(Html, "<input type=\"(?:hidden|text)\" name=\"([^\"]+)\"[^>]*?(?:value=\"([^\"]*)\")?\\s*/>"))
             form[m.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(m.Groups[2].Value);
-        foreach (Match m in Regex.Matches(Html, "<select name=\"(\\w+)\"[^>]*>\\s*<option [^>]*value=\"([^\"]*)\"(.*?)</select>", RegexOptions.Singleline))
-            form[m.Groups[1].Value] = Regex.Match(m.Value, "selected=\"selected\" value=\"([^\"]*)\"|$").Groups[1].Value is var v && v != "" ? v : m.Groups[2].Value;
+        foreach (Match m in Regex.Matches(Html, "<select name=\"(\\w+)\""))
+        {
+            var selected = Regex.Match(List(m.Groups[1].Value), "selected=\"selected\" value=\"([^\"]*)\"");
+            form[m.Groups[1].Value] = (selected.Success ? selected : Regex.Match(List(m.Groups[1].Value), "value=\"([^\"]*)\"")).Groups[1].Value;
+        }
         foreach (Match m in Regex.Matches(Html, "<textarea [^>]*name=\"(\\w+)\"[^>]*>\\s*(.*?)</textarea>", RegexOptions.Singleline))
             form[m.Groups[1].Value] = m.Groups[2].Value;
         form["__EVENTTARGET"] = target;
@@ -44,16 +47,19 @@ public class Browser
         return Regex.Match(Html, "id=\"" + id + "\"[^>]*>\\s*(.*?)</").Groups[1].Value;
     }
 
+    string List(string id)
+    {
+        return Regex.Match(Html, "<select name=\"" + id + "\".*?</select>", RegexOptions.Singleline).Value;
+    }
+
     public string[] Options(string id)
     {
-        var list = Regex.Match(Html, "<select name=\"" + id + "\".*?</select>", RegexOptions.Singleline).Value;
-        return Regex.Matches(list, ">([^<]+)</option>").Select(m => m.Groups[1].Value).ToArray();
+        return Regex.Matches(List(id), ">([^<]+)</option>").Select(m => m.Groups[1].Value).ToArray();
     }
 
     public string Selected(string id)
     {
-        var list = Regex.Match(Html, "<select name=\"" + id + "\".*?</select>", RegexOptions.Singleline).Value;
-        return Regex.Match(list, "selected=\"selected\"[^>]*>([^<]+)|$").Groups[1].Value;
+        return Regex.Match(List(id), "selected=\"selected\"[^>]*>([^<]+)|$").Groups[1].Value;
     }
 
     public static Browser SignedIn(string email = "hr@acme.example")
