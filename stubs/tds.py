@@ -47,8 +47,8 @@ def run(sql, params={}):
         out += struct.pack("<IHBH", 0, 1, 0xE7, 8000) + COLLATION + b_varchar(column[0])
     for row in rows:
         out += b"\xd1"
-        for value in row:
-            out += b"\xff\xff" if value is None else struct.pack("<H", len(ucs2(str(value)))) + ucs2(str(value))
+        for value in map(lambda v: v if v is None else ucs2(str(v)), row):
+            out += b"\xff\xff" if value is None else struct.pack("<H", len(value)) + value
     return out + done(count=len(rows))
 
 

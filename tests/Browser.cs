@@ -23,8 +23,9 @@ public class Browser
             form[m.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(m.Groups[2].Value);
         foreach (Match m in Regex.Matches(Html, "<select name=\"(\\w+)\""))
         {
-            var selected = Regex.Match(List(m.Groups[1].Value), "selected=\"selected\" value=\"([^\"]*)\"");
-            form[m.Groups[1].Value] = (selected.Success ? selected : Regex.Match(List(m.Groups[1].Value), "value=\"([^\"]*)\"")).Groups[1].Value;
+            var list = List(m.Groups[1].Value);
+            var selected = Regex.Match(list, "selected=\"selected\" value=\"([^\"]*)\"");
+            form[m.Groups[1].Value] = (selected.Success ? selected : Regex.Match(list, "value=\"([^\"]*)\"")).Groups[1].Value;
         }
         foreach (Match m in Regex.Matches(Html, "<textarea [^>]*name=\"(\\w+)\"[^>]*>\\s*(.*?)</textarea>", RegexOptions.Singleline))
             form[m.Groups[1].Value] = m.Groups[2].Value;
