@@ -23,7 +23,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
             // Reloaded on every postback, which refills the sender label even after Refresh or
             // lnkRefreshSearch has cleared it.
             DisplayCompanyEmail();
-            lblForm.Text = this.ViewState["CompanyEmail"].ToString();
+            lblForm.Text = (string)this.ViewState["CompanyEmail"];
 
             // List binding happens only on first load so the employer's selections survive
             // postbacks.
@@ -88,7 +88,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
 
             string compEmail = (string)cmd.ExecuteScalar();
             {
-                if (compEmail != null || compEmail != "")
+                if (compEmail != null && compEmail != "")
                 {
                     tran.Commit();
                     this.ViewState["CompanyEmail"] = compEmail;
@@ -102,14 +102,14 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         catch (Exception exp)
         {
             lblMsg.Text = exp.Message;
-            tran.Rollback();
+            tran?.Rollback();
         }
         finally
         {
             con.Close();
             con.Dispose();
-            tran.Dispose();
-            cmd.Dispose();
+            tran?.Dispose();
+            cmd?.Dispose();
         }
     }
     //Method To Load Country
@@ -234,8 +234,8 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         {
             con.Close();
             con.Dispose();
-            adp.Dispose();
-            cmd.Dispose();
+            adp?.Dispose();
+            cmd?.Dispose();
         }
     }
     protected void LinkButton2_Click(object sender, System.EventArgs e)
@@ -408,8 +408,8 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         {
             con.Close();
             con.Dispose();
-            adp.Dispose();
-            cmd.Dispose();
+            adp?.Dispose();
+            cmd?.Dispose();
         }
     }
 
