@@ -149,20 +149,20 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         try
         {
             con.Open();
-            SqlCommand cmd1 = new SqlCommand("SELECT Distinct Profession AS A FROM  JobCategory", con);
-            cmd1.ExecuteNonQuery();
-            DataSet ds0 = new DataSet();
+            SqlCommand cmd = new SqlCommand("SELECT Distinct Profession AS A FROM  JobCategory", con);
+            cmd.ExecuteNonQuery();
+            DataSet ds = new DataSet();
 
-            SqlDataAdapter da0 = new SqlDataAdapter();
-            da0.SelectCommand = cmd1;
-            da0.Fill(ds0);
-            int nCmpllTskCnt = ds0.Tables[0].Rows.Count;
-            DropDownList4.DataSource = ds0;
+            SqlDataAdapter da = new SqlDataAdapter();
+            da.SelectCommand = cmd;
+            da.Fill(ds);
+            int professionCount = ds.Tables[0].Rows.Count;
+            DropDownList4.DataSource = ds;
             DropDownList4.DataBind();
             DropDownList4.Items.Insert(0, new ListItem("Select Profession", "Select"));
             // Placeholder at 0 shifts the rows by one, so count + 1 is the last slot. With 5
             // professions they sit at 1..5 and "Other" at 6.
-            DropDownList4.Items.Insert((nCmpllTskCnt + 1), new ListItem("Other", "Other"));
+            DropDownList4.Items.Insert((professionCount + 1), new ListItem("Other", "Other"));
         }
         catch (Exception exp)
         {
