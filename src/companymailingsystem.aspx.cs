@@ -75,14 +75,14 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
     {
         string strCon = WRLJOB.GlobalConnection.common();
         SqlConnection con = new SqlConnection(strCon);
-        string srtSql = "select comEmail from JobMasterC where ID=@ID";
+        string strSql = "select comEmail from JobMasterC where ID=@ID";
         SqlCommand cmd = null;
         SqlTransaction tran = null;
         try
         {
             con.Open();
             tran = con.BeginTransaction();
-            cmd = new SqlCommand(srtSql, con);
+            cmd = new SqlCommand(strSql, con);
             cmd.Parameters.AddWithValue("@ID", Session["comuid"].ToString());
             cmd.Transaction = tran;
 
