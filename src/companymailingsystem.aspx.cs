@@ -267,7 +267,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         try
         {
             string email = "";
-            string email0 = "";
+            string bccEmail = "";
             // Throws if no search has run in this page's ViewState yet; the catch reports that
             // through lblMsg.
             DataSet ds = (DataSet)this.ViewState["Candidates"];
@@ -279,14 +279,14 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
                 }
                 else
                 {
-                    // Rows a, b, c give email "b,c," and email0 "b,c". With a single row email0
+                    // Rows a, b, c give email "b,c," and bccEmail "b,c". With a single row bccEmail
                     // stays empty.
                     email = email + ds.Tables[0].Rows[i][0].ToString() + ",";
                     // Cutting at the last comma drops only the trailing separator.
-                    email0 = email.Remove(email.LastIndexOf(","));
+                    bccEmail = email.Remove(email.LastIndexOf(","));
                 }
             }
-            lblBcc.Text = email0;
+            lblBcc.Text = bccEmail;
         }
         catch (Exception exp)
         {
@@ -298,7 +298,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         try
         {
             string email = "";
-            string email0 = "";
+            string bccEmail = "";
             DataSet ds = (DataSet)this.ViewState["Candidates"];
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
@@ -315,13 +315,13 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
                 else
                 {
                     email = email + ds.Tables[0].Rows[i][0].ToString() + ",";
-                    email0 = email.Remove(email.LastIndexOf(","));
+                    bccEmail = email.Remove(email.LastIndexOf(","));
                 }
             }
-            lblBcc.Text = email0;
-            if (email0 != "")
+            lblBcc.Text = bccEmail;
+            if (bccEmail != "")
             {
-                mail.Bcc.Add(email0);
+                mail.Bcc.Add(bccEmail);
             }
             client = new System.Net.Mail.SmtpClient();
             client.Send(mail);
