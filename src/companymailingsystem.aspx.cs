@@ -228,7 +228,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         }
         catch (Exception exp)
         {
-            lblMsg.Text = exp.Message.ToString();
+            lblMsg.Text = exp.Message;
         }
         finally
         {
@@ -290,7 +290,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         }
         catch (Exception exp)
         {
-            lblMsg.Text = exp.Message.ToString();
+            lblMsg.Text = exp.Message;
         }
     }
     protected void lnkSendMail_Click(object sender, System.EventArgs e)
@@ -351,11 +351,11 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         }
         catch (System.Net.Mail.SmtpException exp)
         {
-            lblMsg.Text = exp.Message.ToString();
+            lblMsg.Text = exp.Message;
         }
         catch (Exception exp)
         {
-            lblMsg.Text = exp.Message.ToString();
+            lblMsg.Text = exp.Message;
         }
     }
     /// <summary>
@@ -402,7 +402,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         }
         catch (Exception exp)
         {
-            lblMsg.Text = exp.Message.ToString();
+            lblMsg.Text = exp.Message;
         }
         finally
         {
