@@ -29,7 +29,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
             // postbacks.
             if (this.Page.IsPostBack == false)
             {
-                Drop1Bind();
+                BindCountry();
                 FnProfessionShow();
                 SelectJobID();
             }
@@ -113,7 +113,7 @@ public partial class CompanyMailingSystem : System.Web.UI.Page
         }
     }
     //Method To Load Country
-    private void Drop1Bind()
+    private void BindCountry()
     {
         string strCon = WRLJOB.GlobalConnection.common();
         SqlConnection con = new SqlConnection(strCon);
